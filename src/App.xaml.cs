@@ -1,0 +1,6 @@
+using System.Windows;
+
+namespace PASSOS {
+	public partial class App : Application {
+	}
+}
