@@ -139,7 +139,7 @@ namespace PASSOS
     /// Risks for an individual for ( C51, C54-C58), 
     /// flat liner based on article using combined, male and female
     /// </summary>
-    public class DiseaseRiskProzesGNF2 : DiseaseRiskProzesSolid
+    public class DiseaseRiskProzesGNF2 : DiseaseRiskProzesFlatLiner
     {
         /// <summary>
         /// The six codes map by position to the six organ entries, so the organ order must follow
@@ -187,62 +187,6 @@ namespace PASSOS
 
             // Must follow the three list assignments, which GenerateRisks reads.
             GenerateRisks();
-        }
-
-        /// <summary>
-        /// Return pre-processed risk parameter values.
-        /// </summary>
-        /// <param name="modelNo">Vector of model numbers for each risk projection.</param>
-        /// <param name="beta">Model parameter values.</param>
-        /// <param name="org">Organ of interest.</param>
-        /// <param name="modelBase">Model with baseline and covariates.</param>
-        /// <param name="modelExcess">Model with excess and covariates.</param>
-        protected override void RiskModelBaseExcess(int[] modelNo, double[,] beta, Organs org,
-           out double[,] modelBase, out double[,] modelExcess)
-        {
-            // Rows are years and columns are the six cancer types, matching the baseline.
-            modelBase = new double[baseline.GetLength(0), baseline.GetLength(1)];
-            modelExcess = new double[baseline.GetLength(0), baseline.GetLength(1)];
-
-            // covariates
-            double age = patient.Age;
-            double e = (age - 30) / 10.0;
-            double[] organMean = organDoses.Means(org);
-
-            // find risk in each period for each relevant cancer type
-            // modelNo array indicates which cancers share rates with others
-            for (int i = 0; i < modelBase.GetLength(1); i++) // each cancer type under consideration
-            {
-                for (int j = 0; j < modelBase.GetLength(0); j++) // each year of simulation
-                {
-                    // find attained age in year j with the following restrictions
-                    double ataj = age + j;
-                    // Same 53-year cap as the cervical model, with no lower bound, so year 0 uses
-                    // the starting age.
-                    if (ataj - age > 53) ataj = age + 53;
-                    double x1ij = Math.Log(ataj / 70.0);
-
-                    // flat liner model
-                    modelBase[j, i] = Math.Exp(beta[0, i] + beta[1, i] * x1ij + beta[2, i] * x1ij * x1ij +
-                        beta[3, i] * e);
-
-                    // excess formula depends on the model
-                    if (modelNo[i] == 0)
-                    {
-                        // Here model 0 is the multiplicative one, the reverse of the cervical
-                        // class.
-                        modelExcess[j, i] = beta[4, i] * organMean[i] * modelBase[j, i];
-                    }
-                    else
-                    {
-                        modelExcess[j, i] = beta[4, i] * organMean[i];
-                    }
-
-                    // convert from 100,000 PYRS to PYs
-                    modelBase[j, i] *= 0.0001;
-                    modelExcess[j, i] *= 0.0001;
-                }
-            }
         }
     }
 }
