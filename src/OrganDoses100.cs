@@ -21,7 +21,7 @@ namespace PASSOS
 
         protected void DataReadIn(UserDoseInput udinp)
         {
-            using (TextFieldParser parser = new TextFieldParser("data\\WholeBodyOrganDoses.csv"))
+            using (TextFieldParser parser = new TextFieldParser("data/WholeBodyOrganDoses.csv"))
             {
                 parser.TextFieldType = FieldType.Delimited;
                 parser.SetDelimiters(";");

@@ -19,7 +19,7 @@ namespace PASSOS
 
         protected void DataReadIn(UserDoseInput udinp)
         {
-            string filename = "data\\RBMDoses.csv";
+            string filename = "data/RBMDoses.csv";
             using (TextFieldParser parser = new TextFieldParser(filename))
             {
                 parser.TextFieldType = FieldType.Delimited;

@@ -23,7 +23,7 @@ namespace PASSOS
         protected void DataReadIn(UserDoseInput udinp)
         {
             // Relative path, resolved against the current working directory.
-            using (TextFieldParser parser = new TextFieldParser("data\\EstimatedOrganDoses.csv"))
+            using (TextFieldParser parser = new TextFieldParser("data/EstimatedOrganDoses.csv"))
             {
                 parser.TextFieldType = FieldType.Delimited;
                 parser.SetDelimiters(";");

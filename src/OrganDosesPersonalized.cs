@@ -79,7 +79,7 @@ namespace PASSOS
 
             //we read in from a csv file similar to the structure of the already existing parameter files
             using (Microsoft.VisualBasic.FileIO.TextFieldParser parser
-              = new Microsoft.VisualBasic.FileIO.TextFieldParser(@"data\PersonalizedOrganDoses.csv"))
+              = new Microsoft.VisualBasic.FileIO.TextFieldParser(@"data/PersonalizedOrganDoses.csv"))
             {
                 parser.TextFieldType = Microsoft.VisualBasic.FileIO.FieldType.Delimited;
                 parser.SetDelimiters(";");

@@ -53,7 +53,7 @@ namespace PASSOS
 
 
             
-            using (TextFieldParser csvParserFrac = new TextFieldParser("data\\DE_Incidence_Mortality_Cancer_2013-CorrFactor.csv"))
+            using (TextFieldParser csvParserFrac = new TextFieldParser("data/DE_Incidence_Mortality_Cancer_2013-CorrFactor.csv"))
             {
                 csvParserFrac.TextFieldType = FieldType.Delimited;
                 csvParserFrac.SetDelimiters(";");
@@ -87,7 +87,7 @@ namespace PASSOS
                 }
             }
 
-            using (TextFieldParser csvParser = new TextFieldParser("data\\DE_Incidence_Mortality_Cancer_2013.csv"))
+            using (TextFieldParser csvParser = new TextFieldParser("data/DE_Incidence_Mortality_Cancer_2013.csv"))
             {
                 csvParser.TextFieldType = FieldType.Delimited;
                 csvParser.SetDelimiters(";");
@@ -139,7 +139,7 @@ namespace PASSOS
                 }
             }
 
-            using (TextFieldParser csvParserCVD = new TextFieldParser("data\\DE_Mortality_CVD.csv"))
+            using (TextFieldParser csvParserCVD = new TextFieldParser("data/DE_Mortality_CVD.csv"))
             {
                 csvParserCVD.TextFieldType = FieldType.Delimited;
                 csvParserCVD.SetDelimiters(";");
@@ -344,7 +344,7 @@ namespace PASSOS
         private void BuildSurvival(Patient pat)
         {
             double[] otherMort = new double[100 - pat.Age];
-            using (TextFieldParser csvParserMort = new TextFieldParser("data\\SterbetafelDeutschland2015-weiblich.csv"))
+            using (TextFieldParser csvParserMort = new TextFieldParser("data/SterbetafelDeutschland2015-weiblich.csv"))
             {
                 csvParserMort.TextFieldType = FieldType.Delimited;
                 csvParserMort.SetDelimiters(";");
@@ -377,7 +377,7 @@ namespace PASSOS
             // Reading 16 bins needs at least 16 entries, so pat.Age must be at most 84.
             double[] survivalBrbr = new double[100 - pat.Age];
 
-            using (TextFieldParser csvParserBrbr = new TextFieldParser("data\\BrustkrebsÜberleben.csv"))
+            using (TextFieldParser csvParserBrbr = new TextFieldParser("data/BrustkrebsÜberleben.csv"))
             {
                 csvParserBrbr.TextFieldType = FieldType.Delimited;
                 csvParserBrbr.SetDelimiters(";");
