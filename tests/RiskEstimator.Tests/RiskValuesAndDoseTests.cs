@@ -1,0 +1,30 @@
+using System;
+using PASSOS;
+using Xunit;
+
+namespace RiskEstimator.Tests
+{
+    public class RiskValuesAndDoseTests
+    {
+        [Fact]
+        public void LarAccumulatesSurvivalWeightedExcessWithinTheAgeRange()
+        {
+            RiskValues rv = new RiskValues(60, new double[,] { { 0.01 }, { 0.01 } }, new double[,] { { 0.001 }, { 0.001 } });
+            double[,] survival = { { 1.0 }, { 0.9 } };
+
+            Assert.Equal(0.001, rv.LAR(survival, 61)[0], 12);
+            Assert.Equal(0.0019, rv.LAR(survival, 62)[0], 12);
+            Assert.Throws<ArgumentException>(() => rv.LAR(survival, 60));
+            Assert.Throws<ArgumentException>(() => rv.LAR(survival, 63));
+        }
+
+        [Fact]
+        public void YllCountsSurvivingYearsAfterTheFirstExcess()
+        {
+            RiskValues rv = new RiskValues(60, new double[2, 1], new double[,] { { 0.01 }, { 0.01 } });
+
+            // Row 0 adds nothing; row 1 adds 1 - exp(-0.01).
+            Assert.Equal(1 - Math.Exp(-0.01), rv.YLL(new double[,] { { 1.0 }, { 1.0 } })[0], 12);
+        }
+    }
+}
