@@ -315,11 +315,11 @@ namespace PASSOS
                     retVal += 0.5 * dvh_org[index, sample];
                 }
             }
-            if (lowDose < dvh_org[0, sample])
+            if (lowDose < dvh_org[0, sample] && dvh_org[0, sample] < highDose)
             {
                 retVal -= 0.5 * dvh_org[0, sample];
             }
-            if (dvh_org[0, sample] < highDose)
+            if (lowDose < dvh_org[quantlength - 1, sample] && dvh_org[quantlength - 1, sample] < highDose)
             {
                 retVal -= 0.5 * dvh_org[quantlength - 1, sample];
             }
@@ -360,11 +360,11 @@ namespace PASSOS
                     retVal += 0.5;
                 }
             }
-            if (lowDose < dvh_org[0, sample])
+            if (lowDose < dvh_org[0, sample] && dvh_org[0, sample] < highDose)
             {
                 retVal -= 0.5;
             }
-            if (dvh_org[0, sample] < highDose)
+            if (lowDose < dvh_org[quantlength - 1, sample] && dvh_org[quantlength - 1, sample] < highDose)
             {
                 retVal -= 0.5;
             }
