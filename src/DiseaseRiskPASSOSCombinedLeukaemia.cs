@@ -49,7 +49,7 @@ namespace PASSOS
 
             DiseaseRiskProzesHEM1 primary = new DiseaseRiskProzesHEM1(pat, lowDoses, br);
             double[,] tPrimary = primary.Risks().Excess();
-            DiseaseRiskProzesHEM1 primaryAge30 = new DiseaseRiskProzesHEM1(pat, lowDoses, br);
+            DiseaseRiskProzesHEM2 primaryAge30 = new DiseaseRiskProzesHEM2(pat, lowDoses, br);
             double[,] tPrimaryAge30 = primaryAge30.Risks().Excess();
             DiseaseRiskProzesHEM3 primaryAgeAll = new DiseaseRiskProzesHEM3(pat, lowDoses, br);
             double[,] tPrimaryAgeAll = primaryAgeAll.Risks().Excess();
