@@ -63,7 +63,7 @@ namespace PASSOS
                     }
                     catch (IndexOutOfRangeException)
                     {
-                        throw new ArgumentException("The technique " + fields[0] + " in " + techniqueFile + " has not 12 fields.",
+                        throw new ArgumentException("The technique " + fields[0] + " in " + techniqueFile + " does not have 12 fields.",
                             "UserDataContext.ReadInTechniques()");
                     }
 
