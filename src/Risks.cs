@@ -199,9 +199,10 @@ namespace PASSOS
                 germanRates.TryGetValue(ageEntity.Key, out double[] ageSpecificFrequency);
                 double[,] rates = new double[ageSpecificFrequency.Length, nSamples];
                 int j = 0;
-                // Age groups before j are never sampled and keep rate 0. For age 50, j = 9
-                // (midpoint 47.5). A pat.Age above 90.5 runs j past the 18-entry grid and throws.
-                while (midAgeGrid[j] + 3.0 < pat.Age)
+                // Age groups before j are never sampled and keep rate 0. j is the last midpoint
+                // below pat.Age (or the first), which the first years interpolate from. For age 50,
+                // j = 9 (midpoint 47.5). A pat.Age above 92.5 runs j past the 18-entry grid and throws.
+                while (midAgeGrid[j] + 5.0 < pat.Age)
                     j++;
                 for (int i = j; i < ageSpecificFrequency.Length; i++)
                 {

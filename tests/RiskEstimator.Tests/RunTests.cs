@@ -141,6 +141,18 @@ namespace RiskEstimator.Tests
         }
 
         [Fact]
+        public void FirstYearBaselineTakesBothNeighbouringAgeGroups()
+        {
+            // Age 51 lies between the midpoints 47.5 and 52.5, so both feed it, from either start.
+            BaselineRisks from50 = new BaselineRisks(new Patient { Age = 50, TNM = TNMs.T1N0M0 }, 200);
+            BaselineRisks from51 = new BaselineRisks(new Patient { Age = 51, TNM = TNMs.T1N0M0 }, 200);
+
+            double at51From50 = from50.Diseases().Sum(code => Enumerable.Range(0, 200).Average(k => from50.Baseline(code)[1, k]));
+            double at51From51 = from51.Diseases().Sum(code => Enumerable.Range(0, 200).Average(k => from51.Baseline(code)[0, k]));
+            Assert.InRange(at51From51 / at51From50, 0.95, 1.05);
+        }
+
+        [Fact]
         public void HeavySmokerHasAHigherLungBaselineThanANonSmoker()
         {
             BaselineRisks non = new BaselineRisks(new Patient { Age = 50, TNM = TNMs.T1N0M0 }, 100);
