@@ -33,28 +33,28 @@ namespace PASSOS
                 for (int j = 0; j < dvh.GetLength(0); j++)
                     if (dvh[j, i] < tr)
                     {
-                        highDvh[j, i] = dvh[j, i];
+                        lowDvh[j, i] = dvh[j, i];
                     }
                     else
                     {
-                        lowDvh[j, i] = dvh[j, i];
+                        highDvh[j, i] = dvh[j, i];
                     }
             }
             // The RBM dose is removed before the new array is added, so it is replaced rather than
             // added to.
             lowDoses.RemoveOrganDose(Organs.RBM);
-            lowDoses.AddOrganDose(Organs.RBM, highDvh);
+            lowDoses.AddOrganDose(Organs.RBM, lowDvh);
             highDoses.RemoveOrganDose(Organs.RBM);
-            highDoses.AddOrganDose(Organs.RBM, lowDvh);
+            highDoses.AddOrganDose(Organs.RBM, highDvh);
 
-            DiseaseRiskProzesHEM1 primary = new DiseaseRiskProzesHEM1(pat, lowDoses, br);
-            double[,] tPrimary = primary.Risks().Excess();
-            DiseaseRiskProzesHEM2 primaryAge30 = new DiseaseRiskProzesHEM2(pat, lowDoses, br);
-            double[,] tPrimaryAge30 = primaryAge30.Risks().Excess();
-            DiseaseRiskProzesHEM3 primaryAgeAll = new DiseaseRiskProzesHEM3(pat, lowDoses, br);
-            double[,] tPrimaryAgeAll = primaryAgeAll.Risks().Excess();
-            DiseaseRiskProzesHEM4 primaryAgeAllPower = new DiseaseRiskProzesHEM4(pat, lowDoses, br);
-            double[,] tPrimaryAgeAllPower = primaryAgeAllPower.Risks().Excess();
+            DiseaseRiskProzesHEM1 hem1 = new DiseaseRiskProzesHEM1(pat, lowDoses, br);
+            double[,] tHem1 = hem1.Risks().Excess();
+            DiseaseRiskProzesHEM2 hem2 = new DiseaseRiskProzesHEM2(pat, lowDoses, br);
+            double[,] tHem2 = hem2.Risks().Excess();
+            DiseaseRiskProzesHEM3 hem3 = new DiseaseRiskProzesHEM3(pat, lowDoses, br);
+            double[,] tHem3 = hem3.Risks().Excess();
+            DiseaseRiskProzesHEM4 hem4 = new DiseaseRiskProzesHEM4(pat, lowDoses, br);
+            double[,] tHem4 = hem4.Risks().Excess();
             DiseaseRiskPASSOShighLeukaemia drL = new DiseaseRiskPASSOShighLeukaemia(pat, highDoses, br);
             double[,] tHDLeukemiaB = drL.Risks().Baseline();
             double[,] tHDLeukemiaE = drL.Risks().Excess();
@@ -62,10 +62,10 @@ namespace PASSOS
 
             // Only total element counts are compared, but the loop below also relies on both
             // dimensions matching tHDLeukemiaB.
-            if (tPrimary.Length  != tHDLeukemiaE.Length ||
-                tPrimaryAge30.Length != tHDLeukemiaE.Length ||
-                tPrimaryAgeAll.Length != tHDLeukemiaE.Length ||
-                tPrimaryAgeAllPower.Length != tHDLeukemiaE.Length ||
+            if (tHem1.Length  != tHDLeukemiaE.Length ||
+                tHem2.Length != tHDLeukemiaE.Length ||
+                tHem3.Length != tHDLeukemiaE.Length ||
+                tHem4.Length != tHDLeukemiaE.Length ||
                 tHDLeukemiaE.Length != tHDLeukemiaB.Length)
                 throw new System.ArgumentException("RiskValues do not match.", "DiseaseRiskPASSOSCombinedLeukaemia()");
 
@@ -78,10 +78,10 @@ namespace PASSOS
                 {
                     baseline[i, j] = tHDLeukemiaB[i, j];
                     // The excess is the sum of all five terms, element by element.
-                    excess[i, j] = tPrimary[i, j] +
-                        tPrimaryAge30[i, j] +
-                        tPrimaryAgeAll[i, j] +
-                        tPrimaryAgeAllPower[i, j] +
+                    excess[i, j] = tHem1[i, j] +
+                        tHem2[i, j] +
+                        tHem3[i, j] +
+                        tHem4[i, j] +
                         tHDLeukemiaE[i, j];
                 }
             }
