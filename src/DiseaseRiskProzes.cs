@@ -76,28 +76,28 @@ namespace PASSOS
 
                 for (int dist = 0; dist < excess.GetLength(0); ++dist)
                 {
-                    for (int pat = 0; pat < baseline.GetLength(1); ++pat)
+                    for (int sample = 0; sample < baseline.GetLength(1); ++sample)
                     {
                         // The replacement is baseline * 3^u with u in [-1, 1), a factor between
                         // 1/3 and 3.
-                        if (Double.IsNaN(model_i_B[dist, pat]))
+                        if (Double.IsNaN(model_i_B[dist, sample]))
                         {
                             //Substitute for NaNs
-                            model_i_B[dist, pat] = Math.Pow(3.0, 2.0 * rand.NextDouble() - 1) * baseline[dist, pat];
+                            model_i_B[dist, sample] = Math.Pow(3.0, 2.0 * rand.NextDouble() - 1) * baseline[dist, sample];
                         }
                         if (organList[i] == Organs.Stomach)
                         {
                             // This writes into the shared array, so organs after the stomach in
                             // organList also get 1 for these samples.
-                            tranSel[pat] = 1;
+                            tranSel[sample] = 1;
                         }
                         // tranSel 0 keeps the model excess as it is (additive). tranSel 1 scales
                         // it by baseline / model baseline (multiplicative). Example: model excess
                         // 2e-4, baseline 1e-3, model baseline 5e-4, tranSel 0.5 gives 2e-4 * (0.5
                         // + 2 * 0.5) = 3e-4.
-                        excess[dist, pat] += LagModel(lagBeta[pat], dist)
-                            * (model_i[dist, pat] * (1 - tranSel[pat] + baseline[dist, pat] / model_i_B[dist, pat] * tranSel[pat]))
-                            * timeAtRisk * base_i[dist, pat] / baseline[dist, pat];
+                        excess[dist, sample] += LagModel(lagBeta[sample], dist)
+                            * (model_i[dist, sample] * (1 - tranSel[sample] + baseline[dist, sample] / model_i_B[dist, sample] * tranSel[sample]))
+                            * timeAtRisk * base_i[dist, sample] / baseline[dist, sample];
                     }
                 }
             }

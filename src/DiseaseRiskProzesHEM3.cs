@@ -97,34 +97,35 @@ namespace PASSOS
             double pA = patient.Age;
             // Patient age centred at 30 and counted in decades, e.g. age 50 gives 2.0. It enters
             // the baseline term of every model.
-            double smoke = (pA - 30.0) / 10.0;
+            double e = (pA - 30.0) / 10.0;
 
             //LOOP OVER UNCERTAINTY DISTRIBUTIONS
             for (int r = 0; r < modelBase.GetLength(1); r++)
             {
                 //SET UP ORGAN DOSE AND DERIVE COMBINED DOSE EFFECT
-                double[] aa = organDoses.QuantileMeans(org, r);
+                double[] quantileDoses = organDoses.QuantileMeans(org, r);
                 // Models 0 and 1 are linear in dose with a change of slope at 0.7 that stays
                 // continuous. With slopes 2 and 1, d = 1.0 gives 0.7*2 + 1*0.3 = 1.7. Models 2 and
                 // 3 use the squared dose. Both forms are averaged over the quantile means.
                 double DE = 0;
                 if (modelNo[r] == 0)
-                    foreach (double d in aa)
+                    foreach (double d in quantileDoses)
                         if (d < 0.7)
                             DE += beta[9, r] * d;
                         else
                             DE += 0.7 * beta[9, r] + beta[10, r] * (d - 0.7);
                 else if (modelNo[r] == 1)
-                    foreach (double d in aa)
+                    foreach (double d in quantileDoses)
                         if (d < 0.7)
                             DE += beta[5, r] * d;
                         else
                             DE += 0.7 * beta[5, r] + beta[6, r] * (d - 0.7);
                 else
-                    foreach (double d in aa)
+                    foreach (double d in quantileDoses)
                         DE += d * d;
-                // aa must hold at least one value; an empty array gives 0/0, so DE becomes NaN.
-                DE /= aa.Length;
+                // quantileDoses must hold at least one value; an empty array gives 0/0, so DE
+                // becomes NaN.
+                DE /= quantileDoses.Length;
 
                 //LOOP OVER AGES (INCIDENCE)
                 for (int m = 0; m < modelBase.GetLength(0); m++)
@@ -145,19 +146,19 @@ namespace PASSOS
                     {
                         // Model 0 gives an absolute excess that is not scaled by the baseline
                         // rate. The dose slopes are already inside DE.
-                        modelBase[m, r] = Math.Exp(beta[1, r] + beta[3, r] * lnaI + beta[5, r] * lnaI * lnaI + beta[6, r] * smoke);
+                        modelBase[m, r] = Math.Exp(beta[1, r] + beta[3, r] * lnaI + beta[5, r] * lnaI * lnaI + beta[6, r] * e);
                         modelExcess[m, r] = DE * Math.Exp(beta[7, r] * lnaI + beta[8, r] * lnaI * lnaI);
                     }
                     else if (modelNo[r] == 1)
                     {
                         // Model 1 gives a relative excess: the baseline rate times the dose
                         // effect.
-                        modelBase[m, r] = Math.Exp(beta[1, r] + beta[2, r] * lnaI + beta[3, r] * lnaI * lnaI + beta[4, r] * smoke);
+                        modelBase[m, r] = Math.Exp(beta[1, r] + beta[2, r] * lnaI + beta[3, r] * lnaI * lnaI + beta[4, r] * e);
                         modelExcess[m, r] = modelBase[m, r] * DE;
                     }
                     else if (modelNo[r] == 2)
                     {
-                        modelBase[m, r] = Math.Exp(beta[1, r] + beta[3, r] * lnaI + beta[5, r] * lnaI * lnaI + beta[6, r] * smoke);
+                        modelBase[m, r] = Math.Exp(beta[1, r] + beta[3, r] * lnaI + beta[5, r] * lnaI * lnaI + beta[6, r] * e);
                         // Model 2 gives an absolute excess, with slope beta[9] on the mean squared
                         // dose. The factor 1.12 appears only in models 2 and 3.
                         modelExcess[m, r] = 1.12 * beta[9, r] * DE * Math.Exp(beta[7, r] * lnaI + beta[8, r] * lnaI * lnaI);
@@ -166,7 +167,7 @@ namespace PASSOS
                     {
                         // Model 3 gives a relative excess with slope beta[5] on the mean squared
                         // dose.
-                        modelBase[m, r] = Math.Exp(beta[1, r] + beta[2, r] * lnaI + beta[3, r] * lnaI * lnaI + beta[4, r] * smoke);
+                        modelBase[m, r] = Math.Exp(beta[1, r] + beta[2, r] * lnaI + beta[3, r] * lnaI * lnaI + beta[4, r] * e);
                         modelExcess[m, r] = modelBase[m, r] * 1.12 * beta[5, r] * DE;
                     }
                     // Rates are given per 10000 person-years and become per person-year here, e.g.
