@@ -108,26 +108,26 @@ namespace PASSOS
                         double[] mortRates = new double[18];
                         for (int i = 0; i < 18; i++)
                         {
-                            int CIRow = 2 + i;
+                            int CICol = 2 + i;
                             try
                             {
                                 // Rates per 100,000 become per-person rates, scaled by the age
                                 // group's correction factor. Mortality for the same group sits 18
                                 // columns to the right.
-                                rates[i] = Convert.ToDouble(fields[CIRow]) * 0.00001 * entityFracInc[i];
-                                mortRates[i] = Convert.ToDouble(fields[CIRow + 18]) * 0.00001 * entityFracMort[i];
+                                rates[i] = Convert.ToDouble(fields[CICol]) * 0.00001 * entityFracInc[i];
+                                mortRates[i] = Convert.ToDouble(fields[CICol + 18]) * 0.00001 * entityFracMort[i];
                             }
                             catch (FormatException)
                             {
                                 throw new System.ArgumentException(
-                                    "Could not convert" + fields[CIRow] + " or " + fields[CIRow + 18] + " to double.",
+                                    "Could not convert" + fields[CICol] + " or " + fields[CICol + 18] + " to double.",
                                     "BaselineRisks.ReadGermanRates()");
                                     
                             }
                             catch (InvalidCastException)
                             {
                                 throw new System.ArgumentException(
-                                    "Could not convert" + fields[CIRow] + " or " + fields[CIRow + 18] + " to double.",
+                                    "Could not convert" + fields[CICol] + " or " + fields[CICol + 18] + " to double.",
                                     "BaselineRisks.ReadGermanRates()");
                             }
                         }
@@ -289,10 +289,10 @@ namespace PASSOS
                 double[] alphaDirichlet = new double[histologyGroup.GetLength(0)];
                 for (int j = 0; j < alphaDirichlet.Length; j++)
                     alphaDirichlet[j] = nr * interpolated[j, i - pat.Age] + 1.0;
-                Dirichlet dyn = new Dirichlet(alphaDirichlet, rand);
+                Dirichlet dirichlet = new Dirichlet(alphaDirichlet, rand);
                 for (int j = 0; j < nSamples; j++) // sample nr Dirichlet
                 {
-                    double[] draw = dyn.Sample();
+                    double[] draw = dirichlet.Sample();
                     for (int k = 0; k < histologyGroup.GetLength(0); k++)
                     {
                         histologyRates[i - pat.Age, k, j] = draw[k];
@@ -306,7 +306,7 @@ namespace PASSOS
             double[] rrSmokingUL = { 1.0, 3.3, 4.0, 10.6, 29.4, 68.1 };
 
             Normal normal = new Normal(rand);
-            double[,] logRRSmoking = new double[rrSmoking.Length, nSamples];
+            double[,] sampledRRSmoking = new double[rrSmoking.Length, nSamples];
             for (int i = 0; i < rrSmoking.Length; i++)
             {
                 // This is the standard deviation on the log scale from a 95% interval:
@@ -314,7 +314,7 @@ namespace PASSOS
                 // has LL = UL = 1, so sigma is 0 and its RR stays exactly 1 in every sample.
                 double sigmaP = Math.Log(rrSmokingUL[i] / rrSmokingLL[i]) / 2 / 1.96;
                 for (int j = 0; j < nSamples; j++)
-                    logRRSmoking[i, j] = rrSmoking[i] * Math.Exp(normal.Sample() * sigmaP);
+                    sampledRRSmoking[i, j] = rrSmoking[i] * Math.Exp(normal.Sample() * sigmaP);
             }
             //adjust to RR
             baselineRisks.TryGetValue("C33", out double[,] baseC33);//Trachea
@@ -325,15 +325,15 @@ namespace PASSOS
                 {
                     double tempsum = 0;
                     for (int s = 0; s < rrSmoking.Length; s++)
-                        tempsum += logRRSmoking[s, j] * histologyRates[i - pat.Age, s, j];
+                        tempsum += sampledRRSmoking[s, j] * histologyRates[i - pat.Age, s, j];
                     // The table rate is a mix over smoking categories. Dividing by the
                     // frequency-weighted mean RR gives the category-0 rate (RR 1), and multiplying
                     // by the patient's RR gives hers. Example: a weighted mean of 3.0 and a
                     // patient RR of 1.0 cut the rate to a third. pat.Smoking must cast to 0..5.
-                    baseC33[i - pat.Age, j] = baseC33[i - pat.Age, j] * logRRSmoking[(int)pat.Smoking, j] / tempsum;
+                    baseC33[i - pat.Age, j] = baseC33[i - pat.Age, j] * sampledRRSmoking[(int)pat.Smoking, j] / tempsum;
                     // The arrays are changed in place, so Baseline("C33") and Baseline("C34")
                     // return the adjusted rates. BuildSurvival relies on this having run.
-                    baseC34[i - pat.Age, j] = baseC34[i - pat.Age, j] * logRRSmoking[(int)pat.Smoking, j] / tempsum;
+                    baseC34[i - pat.Age, j] = baseC34[i - pat.Age, j] * sampledRRSmoking[(int)pat.Smoking, j] / tempsum;
                 }
             }
         }
@@ -432,18 +432,18 @@ namespace PASSOS
                 }
             }
 
-            int staySticky = 5;                                 //skip first 5 years age bins which are not or not well defined
+            int extrapolationStart = 5;                         //skip first 5 years age bins which are not or not well defined
             // The loop stops at the first undefined bin from index 5 on, or at 16 if all are
             // defined. That entry and everything after it are overwritten by extrapolation.
-            for (; staySticky <= 15; staySticky++)
+            for (; extrapolationStart <= 15; extrapolationStart++)
             {
-                if (survivalBrbr[staySticky] == -1.0) //was not defined above
+                if (survivalBrbr[extrapolationStart] == -1.0) //was not defined above
                     break;                                      //starting point for building the calculation
             }
 
             //age bin width used for cancer and mortality data is the same
-            double rr = Math.Pow(survivalBrbr[staySticky - 1] / survivalBrbr[staySticky - 6], 0.2);
-            for (int i = staySticky; i < survivalBrbr.Length; i++)
+            double rr = Math.Pow(survivalBrbr[extrapolationStart - 1] / survivalBrbr[extrapolationStart - 6], 0.2);
+            for (int i = extrapolationStart; i < survivalBrbr.Length; i++)
                 //extend the rest of the breast cancer survival with constant factor
                 survivalBrbr[i] = survivalBrbr[i - 1] * rr;
 
@@ -806,13 +806,13 @@ namespace PASSOS
         protected override double[,] RiskModelERR(double[,] beta, Organs org)
         {
             double[,] retVal = new double[baseline.GetLength(0), baseline.GetLength(1)];
-            // This local shadows the field mean and holds the per-sample mean organ dose.
-            double[] mean = organDoses.Means(org); //mean organ dose
+            // One mean organ dose per sample.
+            double[] meanDose = organDoses.Means(org); //mean organ dose
             for (int age = 0; age < retVal.GetLength(0); age++)
                 for (int sample = 0; sample < retVal.GetLength(1); sample++)
                 {
                     // Per sample, the ERR is linear in mean dose with slope exp(beta0) − 1.
-                    double expPar = (Math.Exp(beta[0, sample]) - 1.0) * mean[sample];
+                    double expPar = (Math.Exp(beta[0, sample]) - 1.0) * meanDose[sample];
                     // Here age is the row offset from the patient's age, not the absolute age. At
                     // offset 0 the ratio is infinite and the modifier is 0. With beta1 = 3.5 the
                     // modifier is 0.5 at offset 3.5 and about 0.987 at offset 7.
