@@ -254,7 +254,7 @@ namespace PASSOS
                 // end rows, divided by the n - 1 intervals. For example, rows 0, 2 and 4 give (6 -
                 // 2) / 2 = 2.
                 retVal[index2] -= (0.5 * (dvh_org[0, index2] + dvh_org[quantlength - 1, index2]));
-                retVal[index2] /= (double)(quantlength - 1);
+                retVal[index2] /= quantlength - 1;
             }
             return retVal;
         }
@@ -278,7 +278,7 @@ namespace PASSOS
             }
             // The same trapezoid rule as Means, for one sample.
             retVal -= (0.5 * (dvh_org[0, sample] + dvh_org[quantlength - 1, sample]));
-            retVal /= (double)(quantlength - 1);
+            retVal /= quantlength - 1;
 
             return retVal;
         }
@@ -324,7 +324,7 @@ namespace PASSOS
                 retVal -= 0.5 * dvh_org[quantlength - 1, sample];
             }
             // Divided by the n - 1 intervals, as in Mean.
-            retVal /= (double)(quantlength - 1);
+            retVal /= quantlength - 1;
 
             return retVal;
         }
@@ -369,7 +369,7 @@ namespace PASSOS
                 retVal -= 0.5;
             }
             // The count is turned into a fraction of the n - 1 intervals.
-            retVal /= (double)(quantlength - 1);
+            retVal /= quantlength - 1;
 
             return retVal;
         }

@@ -71,7 +71,7 @@ namespace PASSOS
                                 try
                                 {
                                     gm[d] = Convert.ToDouble(currentRow[gmPos]);
-                                    gsd[d] = Convert.ToDouble(currentRow[gsdPos]); ;
+                                    gsd[d] = Convert.ToDouble(currentRow[gsdPos]);
                                 }
                                 catch (FormatException)
                                 {

@@ -75,7 +75,7 @@ namespace PASSOS
                             try
                             {
                                 gm[d] = Convert.ToDouble(currentRow[gmPos]);
-                                gsd[d] = Convert.ToDouble(nextRow[gmPos]); ;
+                                gsd[d] = Convert.ToDouble(nextRow[gmPos]);
                             }
                             catch (FormatException)
                             {

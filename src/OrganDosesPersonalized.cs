@@ -236,13 +236,13 @@ namespace PASSOS
                         }
                         // in the end we can safely store tempbeta and tempcovar in the arrays
                         // for later use
-                        beta.Add(org, (double[,])tempbeta.Clone());
+                        beta.Add(org, tempbeta);
                         // All four dictionaries get the same keys as dosemax, and GenerateDVHs
                         // relies on that when it fetches them. A second matching block for the
                         // same organ makes Dictionary.Add throw.
-                        covar.Add(org, (double[,,])tempcovar.Clone());
-                        ssedfe.Add(org, (double[])tempssedfe.Clone());
-                        tval.Add(org, (double[])temptval.Clone());
+                        covar.Add(org, tempcovar);
+                        ssedfe.Add(org, tempssedfe);
+                        tval.Add(org, temptval);
                         // now we can set the counter to counter to 101 (exit this loop) and search for the next organ
                         counter = 101;
                     }

@@ -184,7 +184,7 @@ namespace PASSOS
                     // Fetching the age-dependent individual RR array - I made the main method
                     // return it in the complimentary 1 - RR form - only if the patient is not older
                     // than 70, else there is no mean value computed
-                    double[] temp2 = new double[temp.Length];
+                    double[] temp2;
 
                     result_grid.Children.Add(res_LAR_eighty[index]);
 
